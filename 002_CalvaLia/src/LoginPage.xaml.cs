@@ -24,6 +24,7 @@ namespace CalvaLia
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            checkNext();
         }
 
         async void checkNext()
@@ -79,7 +80,7 @@ namespace CalvaLia
 
                 using (var client = new HttpClient())
                 {
-                    const string uri = "https://auth.example/v1/auth";
+                    string uri = App.ApiUri + "auth";
                     content.Headers.Add("x-api-key", "YOUR_API_KEY");
                     var message = await client.PostAsync(uri, content);
                     if (message.StatusCode == HttpStatusCode.OK)
