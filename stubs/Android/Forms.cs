@@ -74,7 +74,7 @@ namespace Xamarin.Forms
     // The app's data folder, as the store of Xamarin.Forms' caches.
     class IsolatedStorageFile : IIsolatedStorageFile
     {
-        static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), path);
+        internal static string Full(string path) => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
 
@@ -98,7 +98,7 @@ namespace Xamarin.Forms
     // Keeps Application.Properties in a file of the app's data folder.
     class PropertyStore : IDeserializer
     {
-        static string FileName => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "properties.json");
+        static string FileName => IsolatedStorageFile.Full("properties.json");
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync() => Task.FromResult(
             File.Exists(FileName) ? JsonConvert.DeserializeObject<IDictionary<string, object>>(File.ReadAllText(FileName)) : null);
