@@ -61,7 +61,6 @@ namespace Xamarin.Forms
 
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotImplementedException();
 
-
         public void OpenUriAction(Uri uri) => throw new NotImplementedException();
 
         public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotImplementedException();
