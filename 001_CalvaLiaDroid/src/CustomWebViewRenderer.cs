@@ -25,11 +25,10 @@ namespace CalvaLia.Droid
             if(e.NewElement != null)
             {
                 var customWebVIew = Element as CustomWebView;
-                Control.Settings.AllowUniversalAccessFromFileURLs = true;
+                Control.Settings.AllowUniversalAccessFromFileURLs = false;
                 Control.LoadUrl(customWebVIew.Uri);
-
+                Control.AddJavascriptInterface(new JavaScriptHandler(Control), "MyControl");
             }
-            Control.AddJavascriptInterface(new JavaScriptHandler(Control), "MyControl");
 
         }
     }
@@ -51,7 +50,7 @@ namespace CalvaLia.Droid
             MessagingCenter.Send<object, string>(this, "ShowAlertMessage", "StackOverFlow Rocks");
             _webView.Post(() =>
             {
-                _webView.LoadUrl($"javascript:MyControl.onResult('OK');");
+                _webView.LoadUrl($"javascript:onResult('OK');");
             });
         }
     }

@@ -148,7 +148,7 @@ namespace CalvaLia.Tests
             var view = Assert.IsType<CustomWebView>(((ContentPage)Top).Content);
             Assert.Equal(address, view.Uri);
             var web = Assert.IsType<CustomWebViewRenderer>(ActivityThread.Renderers[view]).Control;
-            Assert.True(web.Settings.AllowUniversalAccessFromFileURLs);
+            Assert.False(web.Settings.AllowUniversalAccessFromFileURLs);
             Assert.Equal(address, web.Url);
             Assert.Contains("MyControl", web.Interfaces.Keys);
             Assert.Equal("ContentPage\nweb " + address + "\n", screen[2]);
@@ -161,7 +161,7 @@ namespace CalvaLia.Tests
 
             var screen = Run("tap Download 1", "tap Open 1", "js MyControl.onPopView");
 
-            Assert.EndsWith("js MyControl.onResult('OK');\n", screen[2]);
+            Assert.EndsWith("js onResult('OK');\n", screen[2]);
             Assert.StartsWith("ContentListPage", screen[3]);
             Assert.IsType<ContentListPage>(Top);
         }
