@@ -24,9 +24,9 @@ namespace CalvaLia.Droid
 
             if(e.NewElement != null)
             {
-                var customWebVIew = Element as CustomWebView;
+                var customWebView = Element as CustomWebView;
                 Control.Settings.AllowUniversalAccessFromFileURLs = false;
-                Control.LoadUrl(customWebVIew.Uri);
+                Control.LoadUrl(customWebView.Uri);
                 Control.AddJavascriptInterface(new JavaScriptHandler(Control), "MyControl");
             }
 
@@ -50,7 +50,7 @@ namespace CalvaLia.Droid
             MessagingCenter.Send<object, string>(this, "ShowAlertMessage", "StackOverFlow Rocks");
             _webView.Post(() =>
             {
-                _webView.LoadUrl($"javascript:onResult('OK');");
+                _webView.LoadUrl("javascript:onResult('OK');");
             });
         }
     }
