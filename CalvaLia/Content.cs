@@ -73,7 +73,7 @@ namespace CalvaLia
         /// Raises no change notification, so bindings read it only once. fileSize is inserted
         /// unchanged, so title "Pump" with size "12" shows "Pump 12MB".
         /// </summary>
-        public string NewProperty
+        public string titleAndSize
         {
             get
             {
