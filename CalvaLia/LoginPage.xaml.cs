@@ -64,7 +64,7 @@ namespace CalvaLia
                         DismissText = "",
                     }
                 };
-                var result = await notificator.Notify(options);
+                await notificator.Notify(options);
             }
             else
             {
@@ -112,7 +112,7 @@ namespace CalvaLia
                                     DismissText = "",
                                 }
                             };
-                            var result = await notificator.Notify(options);
+                            await notificator.Notify(options);
 
                         }
 
